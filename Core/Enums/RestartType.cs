@@ -1,0 +1,9 @@
+namespace torneTec.SetupGen.PreMastersetup.Core.Enums
+{
+    public enum RestartType
+    {
+        None,
+        PendingRestart,
+        PendingRestartInAdminPrivileges
+    }
+}
