@@ -84,18 +84,7 @@ namespace torneTec.SetupGen.PreMastersetup.Tests
         public void InstallRedistRunsTheInstallerAndAsksForARestart()
         {
             SetRedistInstalled(null);
-            string installer = Path.Combine(ProgramDir, "Redist", "vc_redist.x64.exe");
-            File.Move(installer, installer + ".away");
-            int exitCode;
-            string output;
-            try
-            {
-                (exitCode, output) = Run("-accept_os", "-install_redist");
-            }
-            finally
-            {
-                File.Move(installer + ".away", installer);
-            }
+            var (exitCode, output) = RunWithout(Path.Combine("Redist", "vc_redist.x64.exe"), "-accept_os", "-install_redist");
             Assert.Equal(1, exitCode);
             Assert.Contains("vc_redist.x64.exe\" is missing", output);
 
@@ -115,16 +104,7 @@ namespace torneTec.SetupGen.PreMastersetup.Tests
             Assert.Contains(string.Join(Environment.NewLine, "-nogui", "-arguments a b", "-d") + Environment.NewLine, output);
             Assert.Contains("torneTec Setup returns 0", output);
 
-            string masterSetup = Path.Combine(ProgramDir, "MasterSetup.exe");
-            File.Move(masterSetup, masterSetup + ".away");
-            try
-            {
-                (exitCode, output) = Run("-accept_os");
-            }
-            finally
-            {
-                File.Move(masterSetup + ".away", masterSetup);
-            }
+            (exitCode, output) = RunWithout("MasterSetup.exe", "-accept_os");
             Assert.Equal(1, exitCode);
             Assert.Contains("MasterSetup.exe\" was not found", output);
         }
@@ -144,6 +124,23 @@ namespace torneTec.SetupGen.PreMastersetup.Tests
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 return (process.ExitCode, output + error.Result);
+            }
+        }
+
+        /// <summary>
+        /// Runs the program while the file at <paramref name="relativePath"/> beside it is moved away
+        /// </summary>
+        private static (int ExitCode, string Output) RunWithout(string relativePath, params string[] args)
+        {
+            string file = Path.Combine(ProgramDir, relativePath);
+            File.Move(file, file + ".away");
+            try
+            {
+                return Run(args);
+            }
+            finally
+            {
+                File.Move(file + ".away", file);
             }
         }
 
