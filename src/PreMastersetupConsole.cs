@@ -297,13 +297,12 @@ namespace torneTec.SetupGen.PreMastersetup.SetupCmd
         /// <summary>
         /// Ask if the user wants to install the missing Redist
         /// </summary>
-        /// <param name="obj"></param>
+        /// <param name="redistributableManagement"></param>
         /// <returns></returns>
-        private bool AskRedistInstallRequiredConsole(object obj)
+        private bool AskRedistInstallRequiredConsole(RedistributableManagement redistributableManagement)
         {
             RedistInstallationSkipped = false;
             logger.Debug("OnAskRedistInstallRequired");
-            var redistributableManagement = (RedistributableManagement)obj;
 
             if (args.Contains(CmdLineArgs.InstallRedist))
             {
@@ -315,8 +314,8 @@ namespace torneTec.SetupGen.PreMastersetup.SetupCmd
             }
             else
             {
-                logger.Error(Properties.Resources.PreMastersetupConsole_AskRedistInstallRequiredConsole_The_redistributable_are_not_installed_);
-                logger.Info(string.Format(Properties.Resources.PreMastersetupConsole_AskRedistInstallRequiredConsole_The_missing_redistributable_can_be_installed, CmdLineArgs.InstallRedist));
+                logger.Error(Resources.PreMastersetupConsole_AskRedistInstallRequiredConsole_The_redistributable_are_not_installed_);
+                logger.Info(string.Format(Resources.PreMastersetupConsole_AskRedistInstallRequiredConsole_The_missing_redistributable_can_be_installed, CmdLineArgs.InstallRedist));
                 logger.Info(Resources.Aborting_torneTec_Setup_);
                 RedistInstallationSkipped = true;
 
@@ -338,7 +337,7 @@ namespace torneTec.SetupGen.PreMastersetup.SetupCmd
         {
             // The task is not awaited or observed, so an exception thrown inside it will not reach
             // Run and will not release the wait.
-            var task = System.Threading.Tasks.Task.Run(() =>
+            System.Threading.Tasks.Task.Run(() =>
             {
                 redistributableManagement.InstallMissingRedistributable();
                 

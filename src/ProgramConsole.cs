@@ -58,8 +58,7 @@ namespace torneTec.SetupGen.PreMastersetup.SetupCmd
             if (!onlyInstance)
             {
 
-                string resourceText = Resources.ProgramConsole_Main_PreMastersetup_is_already_running_;
-                _logger.Error(resourceText);
+                _logger.Error(Resources.ProgramConsole_Main_PreMastersetup_is_already_running_);
 
                 // Returns without releasing the mutex, since this process never owned it.
                 return 1;
