@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using torneTec.SetupGen.PreMastersetup.Core.Constants;
 using torneTec.SetupGen.PreMastersetup.SetupCmd.Properties;
 
 namespace torneTec.SetupGen.PreMastersetup.SetupCmd.Exceptions
@@ -16,12 +17,12 @@ namespace torneTec.SetupGen.PreMastersetup.SetupCmd.Exceptions
             // Writes to the user's temp folder and does not depend on the logger, which may be the
             // thing that failed.
             string tempDir = Path.GetTempPath();
-            string tornetecLogDir = Path.Combine(tempDir, "torneTecMasterSetup");
+            string tornetecLogDir = Path.Combine(tempDir, DsPreMsConstants.LogFolderName);
             if (!Directory.Exists(tornetecLogDir))
             {
                 Directory.CreateDirectory(tornetecLogDir);
             }
-            string dsMsLogFile = Path.Combine(tornetecLogDir, "torneTec_PreMastersetup.log");
+            string dsMsLogFile = Path.Combine(tornetecLogDir, DsPreMsConstants.LogFileName);
 
             string headerText = DateTime.Now.ToString(CultureInfo.InvariantCulture) +
                                 " ERROR torneTec.PreMastersetup: Execution ended with error";
